@@ -1,0 +1,10 @@
+namespace Tormera.Communications
+{
+    public interface IDeviceConnectionSettings
+    {
+        /// <summary>
+        /// All connection settings are held in one string.
+        /// </summary>
+        string ConnectionParameters { get; set; }
+    }
+}
