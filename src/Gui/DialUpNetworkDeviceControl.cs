@@ -4,7 +4,6 @@ using System.Security;
 using System.Windows.Forms;
 using log4net;
 using nsoftware.IPWorks;
-using Tormera.Communications.DataLinkLayer;
 using Tormera.Core;
 
 namespace Tormera.Communications.Gui

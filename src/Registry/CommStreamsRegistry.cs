@@ -14,6 +14,9 @@ namespace Tormera.Communications.Registry
 		    For<SabreNotifier>().Use(sabreNotifier);
             For<USB.IUsbSerialPortNotifier>().Use(sabreNotifier);
 			For<IAvailablePppConnections>().Use<AvailablePppConnections>();
+			For<IAvailableCommunicationResources>().Use<AvailableCommunicationResources>();
+			For<IFirstTimeChannelInitializer>().Add<SerialChannelInitializer>();
+			For<IFirstTimeChannelInitializer>().Add<NetworkChannelInitializer>();
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace Tormera.Communications.Registry
             {
                 // Ports are added only when no RS232Channel exists at all; COM ports found later
                 // are not added here once one exists.
-                foreach (var commResource in _resources.AllPorts.Where(a => a.Value.PortType == ConnectionType.ComPort))
+                foreach (var commResource in _resources.AllPorts.Where(a => a.Value.PortType == ConnectionType.SerialCom))
                 {
                     var comConnection = new RS232Channel
                                             {
