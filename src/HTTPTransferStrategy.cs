@@ -11,7 +11,7 @@ namespace Tormera.Communications
     {
         private delegate byte[] PerformHttpProcess(Http http);
         /// <summary>
-        /// Each call to an operation resets _connectionCount, but only the GET path does so.
+        /// Each attempt of an operation, GET or POST, resets _connectionCount.
         /// </summary>
         private ILog _logger = LogManager.GetLogger(typeof(HttpTransferStrategy));
         private const int RetriesPerMessage = 3;
@@ -49,6 +49,7 @@ namespace Tormera.Communications
 
             return PerformHttpOperation(url, (http) => 
             {
+                _connectionCount = 0;
                 _logger.DebugFormat("Performing POST with data {0}", postData);
                 http.PostData = postData;
                 http.Post(url);

@@ -102,10 +102,14 @@ namespace Tormera.Communications.Tests
             {
                 var connection = new PermanentNetworkConnection();
 
-                var response = connection.PostToUrlByHttp(server.Url + "log", "level=3");
-                Assert.Equal(HttpProtocolResponse.NoError, response.Response);
-                Assert.Equal("ok", response.Data);
-                Assert.Equal(new[] { "level=3" }, posted);
+                // More posts on one connection than its connection maximum of 3.
+                for (var level = 0; level < 5; level++)
+                {
+                    var response = connection.PostToUrlByHttp(server.Url + "log", "level=" + level);
+                    Assert.Equal(HttpProtocolResponse.NoError, response.Response);
+                    Assert.Equal("ok", response.Data);
+                }
+                Assert.Equal(new[] { "level=0", "level=1", "level=2", "level=3", "level=4" }, posted);
 
                 Assert.Equal(HttpProtocolResponse.Created, connection.PostToUrlByHttp(server.Url + "new", "x=1").Response);
             }

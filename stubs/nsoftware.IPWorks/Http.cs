@@ -77,6 +77,7 @@ namespace nsoftware.IPWorks
     public class Http
     {
         private HttpWebRequest _request;
+        private volatile bool _interrupted;
 
         public HttpAuthSchemes AuthScheme { get; set; }
         public string User { get; set; }
@@ -107,10 +108,11 @@ namespace nsoftware.IPWorks
         }
 
         /// <summary>
-        /// Aborts the transfer under way.
+        /// Aborts the transfer under way, which then fails.
         /// </summary>
         public void Interrupt()
         {
+            _interrupted = true;
             var request = _request;
             if (request != null) request.Abort();
         }
@@ -118,6 +120,7 @@ namespace nsoftware.IPWorks
         private void Send(string url, string method, byte[] body)
         {
             TransferredDataB = new byte[0];
+            _interrupted = false;
             _request = Exchange.CreateRequest(url, method, AuthScheme == HttpAuthSchemes.authBasic, User, Password);
             try
             {
@@ -157,7 +160,7 @@ namespace nsoftware.IPWorks
             using (var stream = response.GetResponseStream())
             {
                 int read;
-                while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                while (!_interrupted && (read = stream.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     body.Write(buffer, 0, read);
                     var chunk = new byte[read];
@@ -172,6 +175,7 @@ namespace nsoftware.IPWorks
                     });
                 }
             }
+            if (_interrupted) throw new WebException("The transfer was interrupted.", WebExceptionStatus.RequestCanceled);
             Raise(OnEndTransfer, EventArgs.Empty);
             Raise(OnDisconnected, new HttpDisconnectedEventArgs { StatusCode = status, Description = response.StatusDescription });
 
