@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Tormera.Common;
 
 namespace DeviceManagement
 {
@@ -160,14 +161,12 @@ namespace DeviceManagement
 
         internal void OnArrival(DeviceNotificationEventArgs e)
         {
-            var handler = DeviceArrival;
-            if (handler != null) handler(this, e);
+            DeviceArrival.Raise(this, e);
         }
 
         internal void OnRemoveComplete(DeviceNotificationEventArgs e)
         {
-            var handler = DeviceRemoveComplete;
-            if (handler != null) handler(this, e);
+            DeviceRemoveComplete.Raise(this, e);
         }
 
         public void Dispose()

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
+using Tormera.Common;
 
 namespace nsoftware.IPWorks
 {
@@ -136,7 +137,7 @@ namespace nsoftware.IPWorks
             }
             catch (WebException e)
             {
-                Raise(OnError, EventArgs.Empty);
+                OnError.Raise(this, EventArgs.Empty);
                 throw Exchange.Failure(e, (code, message) => new IPWorksHttpException(code, message, e));
             }
         }
@@ -144,17 +145,17 @@ namespace nsoftware.IPWorks
         private void Receive(HttpWebResponse response)
         {
             var status = (int)response.StatusCode;
-            Raise(OnConnected, EventArgs.Empty);
-            Raise(OnConnectionStatus, new HttpConnectionStatusEventArgs { ConnectionEvent = "Connected", StatusCode = status, Description = response.StatusDescription });
-            Raise(OnStatus, new HttpStatusEventArgs { HTTPVersion = response.ProtocolVersion.ToString(), StatusCode = status, Description = response.StatusDescription });
-            if (response.ResponseUri != _request.RequestUri) Raise(OnRedirect, EventArgs.Empty);
+            OnConnected.Raise(this, EventArgs.Empty);
+            OnConnectionStatus.Raise(this, new HttpConnectionStatusEventArgs { ConnectionEvent = "Connected", StatusCode = status, Description = response.StatusDescription });
+            OnStatus.Raise(this, new HttpStatusEventArgs { HTTPVersion = response.ProtocolVersion.ToString(), StatusCode = status, Description = response.StatusDescription });
+            if (response.ResponseUri != _request.RequestUri) OnRedirect.Raise(this, EventArgs.Empty);
             foreach (var field in response.Headers.AllKeys)
             {
-                Raise(OnHeader, new HttpHeaderEventArgs { Field = field, Value = response.Headers[field] });
-                if (field.Equals("Set-Cookie", StringComparison.OrdinalIgnoreCase)) Raise(OnSetCookie, EventArgs.Empty);
+                OnHeader.Raise(this, new HttpHeaderEventArgs { Field = field, Value = response.Headers[field] });
+                if (field.Equals("Set-Cookie", StringComparison.OrdinalIgnoreCase)) OnSetCookie.Raise(this, EventArgs.Empty);
             }
 
-            Raise(OnStartTransfer, EventArgs.Empty);
+            OnStartTransfer.Raise(this, EventArgs.Empty);
             var body = new MemoryStream();
             var buffer = new byte[8192];
             using (var stream = response.GetResponseStream())
@@ -165,7 +166,7 @@ namespace nsoftware.IPWorks
                     body.Write(buffer, 0, read);
                     var chunk = new byte[read];
                     Array.Copy(buffer, chunk, read);
-                    Raise(OnTransfer, new HttpTransferEventArgs
+                    OnTransfer.Raise(this, new HttpTransferEventArgs
                     {
                         Direction = 1,
                         BytesTransferred = body.Length,
@@ -176,24 +177,14 @@ namespace nsoftware.IPWorks
                 }
             }
             if (_interrupted) throw new WebException("The transfer was interrupted.", WebExceptionStatus.RequestCanceled);
-            Raise(OnEndTransfer, EventArgs.Empty);
-            Raise(OnDisconnected, new HttpDisconnectedEventArgs { StatusCode = status, Description = response.StatusDescription });
+            OnEndTransfer.Raise(this, EventArgs.Empty);
+            OnDisconnected.Raise(this, new HttpDisconnectedEventArgs { StatusCode = status, Description = response.StatusDescription });
 
             TransferredDataB = body.ToArray();
             if (response.StatusCode != HttpStatusCode.OK)
             {
                 throw new IPWorksHttpException(151, Exchange.ProtocolError(response));
             }
-        }
-
-        private void Raise<T>(EventHandler<T> handler, T e)
-        {
-            if (handler != null) handler(this, e);
-        }
-
-        private void Raise(EventHandler handler, EventArgs e)
-        {
-            if (handler != null) handler(this, e);
         }
     }
 

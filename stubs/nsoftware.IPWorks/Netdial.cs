@@ -9,6 +9,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Tormera.Common;
 
 namespace nsoftware.IPWorks
 {
@@ -58,8 +59,7 @@ namespace nsoftware.IPWorks
         {
             foreach (var entry in Entries())
             {
-                var handler = OnPhonebookEntry;
-                if (handler != null) handler(this, new NetdialPhonebookEntryEventArgs { Entry = entry });
+                OnPhonebookEntry.Raise(this, new NetdialPhonebookEntryEventArgs { Entry = entry });
             }
         }
 
@@ -95,8 +95,7 @@ namespace nsoftware.IPWorks
 
         private void Status(string operation, string status)
         {
-            var handler = OnStatus;
-            if (handler != null) handler(this, new NetdialStatusEventArgs { OperationDescription = operation, StatusDescription = status });
+            OnStatus.Raise(this, new NetdialStatusEventArgs { OperationDescription = operation, StatusDescription = status });
         }
     }
 }
