@@ -109,7 +109,8 @@ namespace Tormera.Communications
                                                 
                                                 _logger.Debug("Caught exception using basic authentication. Assuming incorrect username or password and aborting.");
                                                 // Basic also failed, so further retries would only
-                                                // repeat the same credentials.
+                                                // repeat the same credentials; the failure is reported.
+                                                responseCode = errorFromServer;
                                                 retriesRemaining = 0;
                                             }
                                             break;
@@ -117,13 +118,14 @@ namespace Tormera.Communications
                                         case HttpProtocolResponse.NotFound:
                                             _logger.Debug(ripe.Message);
                                             responseCode = errorFromServer;
-                                            // These statuses end retrying and are reported to the
-                                            // caller as the response code.
+                                            // These statuses, like any other below, end retrying and
+                                            // are reported to the caller as the response code.
                                             retriesRemaining = 0;
                                             break;
 
                                         default:
                                             _logger.Debug(ripe.Message);
+                                            responseCode = errorFromServer;
                                             retriesRemaining = 0;
                                             break;
                                     }

@@ -39,7 +39,7 @@ namespace Tormera.Communications.Tests
         [Fact]
         public void GetReturnsTheBodyAndReportsProgress()
         {
-            using (var server = new LocalHttpServer(c => Reply(c, c.Request.Url.AbsolutePath == "/data" ? 200 : 404, "reading 42")))
+            using (var server = new LocalHttpServer(c => Reply(c, c.Request.Url.AbsolutePath == "/data" ? 200 : c.Request.Url.AbsolutePath == "/fault" ? 500 : 404, "reading 42")))
             {
                 var connection = new PermanentNetworkConnection();
                 var progress = new SimpleProgressProvider();
@@ -54,6 +54,7 @@ namespace Tormera.Communications.Tests
                 Assert.Equal(100, updates[updates.Count - 1]);
 
                 Assert.Equal(HttpProtocolResponse.NotFound, connection.RetrieveUrlByHttp(server.Url + "missing").Response);
+                Assert.Equal(500, (int)connection.RetrieveUrlByHttp(server.Url + "fault").Response);
             }
         }
 
@@ -87,6 +88,9 @@ namespace Tormera.Communications.Tests
                 Assert.Equal("secret", response.Data);
                 Assert.Equal("Basic", schemes[schemes.Count - 1]);
                 Assert.DoesNotContain("Basic", schemes.GetRange(0, schemes.Count - 1));
+
+                connection.Password = "wrong";
+                Assert.Equal(HttpProtocolResponse.AuthenticationFailure, connection.RetrieveUrlByHttp(server.Url).Response);
             }
         }
 
