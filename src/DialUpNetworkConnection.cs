@@ -129,7 +129,7 @@ namespace Tormera.Communications
             finally
             {
                 // Runs on success, failure and exception alike, keeping at most one subscription.
-                _netdial.OnStatus -= HandleDialingStatus;
+                if (_netdial != null) _netdial.OnStatus -= HandleDialingStatus;
         }
             return success;
         }
@@ -174,7 +174,7 @@ namespace Tormera.Communications
             }
             finally
             {
-                _netdial.OnStatus -= HandleDialingStatus;
+                if (_netdial != null) _netdial.OnStatus -= HandleDialingStatus;
             }
             return success;
         }

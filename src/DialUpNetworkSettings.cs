@@ -94,8 +94,8 @@ namespace Tormera.Communications
                 DelayAfterClose = newSettings.delayAfterClose;
             }
 
-            // Returns true even when nothing was copied.
-            return true;
+            // Returns false when nothing was copied.
+            return newSettings != null;
         }
 
         /// <inheritdoc />
@@ -111,10 +111,10 @@ namespace Tormera.Communications
             }
 
             // Delegates to the destination's CopySettingsFrom so change events fire on the
-            // destination; unknown destinations are skipped silently.
+            // destination; unknown destinations are skipped and give false.
             destinationSettings?.CopySettingsFrom(this);
 
-            return true;
+            return destinationSettings != null;
         }
 
         /// <summary>

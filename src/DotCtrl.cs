@@ -47,6 +47,9 @@ namespace Tormera.Communications
 			StringFormat dotStrFmt = new StringFormat();
 			dotStrFmt.Alignment = StringAlignment.Center;
 			e.Graphics.DrawString(Text, Font, DotBrush, ClientRectangle, dotStrFmt);
+			dotStrFmt.Dispose();
+			DotBrush.Dispose();
+			BackBrush.Dispose();
 		}
 
 		Size CalculateCtrlSize()
@@ -61,6 +64,9 @@ namespace Tormera.Communications
 			Graphics graphics = Graphics.FromHwnd(Handle);
 			Region[] regions = graphics.MeasureCharacterRanges(measureText, Font, bounds, measureFormat);
 			bounds = regions[0].GetBounds(graphics);
+			foreach (Region region in regions) region.Dispose();
+			graphics.Dispose();
+			measureFormat.Dispose();
 			// One extra pixel of width keeps the glyph from being clipped when the fractional
 			// width is truncated.
 			return new Size((int)(bounds.Width + 1f), (int)bounds.Height);

@@ -47,12 +47,16 @@ namespace Tormera.Communications
         public IHttpResponse PostToUrlByHttp(string url, string postData)
         {
 
+            var posted = false;
             return PerformHttpOperation(url, (http) => 
             {
                 _connectionCount = 0;
+                // A POST that went through is not sent again when its reply is empty.
+                if (posted) return new byte[0];
                 _logger.DebugFormat("Performing POST with data {0}", postData);
                 http.PostData = postData;
                 http.Post(url);
+                posted = true;
                 var retValue = http.TransferredDataB;
                 return retValue;
             });
@@ -69,7 +73,7 @@ namespace Tormera.Communications
             BindToHttpEvents(http);
             var retriesRemaining = RetriesPerMessage; 
             // Stops after three attempts or as soon as any bytes arrive, so an empty successful
-            // body is retried as though it failed.
+            // GET body is retried as though it failed; a POST is not sent again.
             while(retriesRemaining > 0 && responseData.Length == 0)
             {
                 --retriesRemaining;
@@ -100,9 +104,10 @@ namespace Tormera.Communications
                                             if (http.AuthScheme == HttpAuthSchemes.authDigest)
                                             {
                                                 _logger.Debug("Caught exception using digest authentication. Trying basic.");
-                                                // The replacement handler is not bound to the
-                                                // logging events, and it is used on the next retry.
+                                                // The replacement handler is bound to the same
+                                                // events, and it is used on the next retry.
                                                 http = _facade.GetHttpHandler(HttpAuthSchemes.authBasic, User, Password);
+                                                BindToHttpEvents(http);
                                             }
                                             else
                                             {
@@ -132,6 +137,7 @@ namespace Tormera.Communications
                                 }
                                 break;
                             case 301:   //  location header is empty
+                                responseCode = HttpProtocolResponse.OtherError;
                                 retriesRemaining = 0;
                                 break;
                             // A dropped connection is retried without changing responseCode.

@@ -92,7 +92,7 @@ namespace Tormera.Communications
                 Parity = settings.Parity;
                 StopBits = settings.StopBits;
             }
-            return true;
+            return settings != null;
         }
 
         public bool CopySettingsTo(object destination)
@@ -103,7 +103,7 @@ namespace Tormera.Communications
             {
                 settings.CopySettingsFrom(this);
             }
-            return true;
+            return settings != null;
         }
     }
 }

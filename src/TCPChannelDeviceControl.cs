@@ -65,12 +65,14 @@ namespace Tormera.Communications
       }
       try
       {
-        // A stored "0" fits UInt16 but is below the box minimum of 1. The box then keeps its old
-        // value, while the group still holds "0".
+        // A port that is not a number from 1 to 65535 falls back to the default, as a missing
+        // one does, in both the box and the group.
         numericUpDownPort.Value = Convert.ToUInt16(settings["Port"]);
       }
-      catch (ArgumentOutOfRangeException)
+      catch (Exception ex) when (ex is ArgumentOutOfRangeException || ex is FormatException || ex is OverflowException)
       {
+        settings["Port"] = Convert.ToString(1);
+        numericUpDownPort.Value = 1;
       }
     }
 

@@ -86,7 +86,8 @@ namespace Tormera.Communications
       if (tcpClient != null && tcpClient.Client != null && tcpClient.Client.Connected)
           return true;
 
-      //Re-initialize with value of defaults
+      //Re-initialize with value of defaults, releasing the client that is replaced.
+      if (tcpClient != null) tcpClient.Close();
       tcpClient = new TcpClient
       {
         //Don't let a socket linger around.

@@ -348,8 +348,8 @@ namespace Tormera.Communications
         SendBufferSize = serial.SendBufferSize;
         SendTimeout = serial.SendTimeout;
       }
-      // Returns true even when the source was not recognised and nothing was copied.
-      return true;
+      // Returns false when the source was not recognised and nothing was copied.
+      return serial != null;
     }
 
     /// <summary>
@@ -375,7 +375,7 @@ namespace Tormera.Communications
         // destination.
         serial.CopySettingsFrom(this);
       }
-      return true;
+      return serial != null;
     }
     #endregion
 

@@ -27,6 +27,11 @@ namespace Tormera.Communications.Tests
                 Assert.Equal("Host:plc.local;Port:502", control.ConnectionParameters);
                 control.ConnectionParameters = "";
                 Assert.Equal("Host:127.0.0.1;Port:1", control.ConnectionParameters);
+                foreach (var badPort in new[] { "0", "http", "70000" })
+                {
+                    control.ConnectionParameters = "Host:10.1.2.3;Port:" + badPort;
+                    Assert.Equal("Host:10.1.2.3;Port:1", control.ConnectionParameters);
+                }
 
                 ((NumericUpDown)control.Controls["numericUpDownPort"]).Value = 8080;
                 var hostEditor = (IPEditControl)control.Controls["ipEditHost"];

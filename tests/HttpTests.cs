@@ -101,7 +101,7 @@ namespace Tormera.Communications.Tests
             using (var server = new LocalHttpServer(c =>
             {
                 posted.Add(RequestBody(c));
-                Reply(c, c.Request.Url.AbsolutePath == "/new" ? 201 : 200, "ok");
+                Reply(c, c.Request.Url.AbsolutePath == "/new" ? 201 : 200, c.Request.Url.AbsolutePath == "/quiet" ? "" : "ok");
             }))
             {
                 var connection = new PermanentNetworkConnection();
@@ -114,6 +114,11 @@ namespace Tormera.Communications.Tests
                     Assert.Equal("ok", response.Data);
                 }
                 Assert.Equal(new[] { "level=0", "level=1", "level=2", "level=3", "level=4" }, posted);
+
+                // An empty reply to a POST that went through does not send it again.
+                Assert.Equal(HttpProtocolResponse.NoError, connection.PostToUrlByHttp(server.Url + "quiet", "level=5").Response);
+                Assert.Equal("level=5", posted[posted.Count - 1]);
+                Assert.Equal(6, posted.Count);
 
                 Assert.Equal(HttpProtocolResponse.Created, connection.PostToUrlByHttp(server.Url + "new", "x=1").Response);
             }

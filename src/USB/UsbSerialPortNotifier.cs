@@ -116,12 +116,12 @@ namespace Tormera.Communications.USB
 				_logger.DebugFormat("Monitored device detected with USB identifier: {0}", args.Name);
 
 				// The port is looked up again on every matching arrival; a device with no findable
-				// name gives 0.
+				// name gives 0, which, as at construction, does not count as present.
 				SerialPort = _deviceInfo.GetSerialPortForDevice(args);
 
 				_logger.DebugFormat("Serial port associated with this device: {0}", SerialPort);
 
-				UpdatePresent(true);
+				UpdatePresent(SerialPort > 0);
 			}
 		}
 
